@@ -1,0 +1,66 @@
+using System;
+using System.Windows.Forms;
+
+using Emgu.CV;
+using Emgu.CV.UI;
+using Emgu.CV.Structure;  //Para el tipo BGR
+
+namespace Reader3D
+{
+    class MetodosCaptura
+    {
+        /// <summary>
+        /// Live preview. While the modal viewer is open, each Idle event pulls a new frame into it.
+        /// A frame that fails shows a message box.
+        /// </summary>
+        public static void CapturaCamara()
+        {
+            Capture captura = new Emgu.CV.Capture();
+
+            ImageViewer visor = new ImageViewer();
+            Application.Idle +=
+            delegate(object sender, EventArgs e)
+            {
+                try
+                {
+                    visor.Image = captura.QueryFrame();
+                }
+                catch (Exception error)
+                {
+                    MessageBox.Show("Error, vuelva a intentarlo:\n" + error);
+                }
+
+            };
+
+            visor.ShowDialog();
+
+        }
+
+
+        public static Image<Bgr, byte> CapturaImagen()
+        {
+
+            // Opens a new capture on every call and takes a single frame from it.
+            Image<Bgr, byte> captura = new Emgu.CV.Capture().QueryFrame();
+
+            return captura;
+
+        }
+
+        /// <summary>
+        /// Blocks until the viewer is closed. Any exception raised while showing it is swallowed.
+        /// </summary>
+        public static void visualizar(Image<Bgr, byte> img)
+        {
+            ImageViewer visor = new ImageViewer();
+            try
+            {
+                visor.Image = img;
+                visor.ShowDialog();
+            }
+            catch (Exception)
+            {
+            }
+        }
+    }
+}
