@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Reader3D;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Form1 as Program joins it, shown under Xvfb in a working folder of its own, bin/Debug beside
+/// ../../textures, with the camera stand-in reading the frames that each test draws.
+/// </summary>
+public class Reader3DTests : IDisposable
+{
+    readonly string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+    readonly string frames;
+    readonly List<string> dialogs = new List<string>();
+    readonly Form1 form = new Form1();
+
+    public Reader3DTests()
+    {
+        Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(root, "bin", "Debug")).FullName;
+        Directory.CreateDirectory(Path.Combine(root, "textures"));
+        frames = Directory.CreateDirectory(Path.Combine(root, "frames")).FullName;
+        Environment.SetEnvironmentVariable("CAPTURE_FRAMES", frames);
+        form.Show();
+    }
+
+    public void Dispose()
+    {
+        foreach (Form open in Application.OpenForms.Cast<Form>().ToList())
+            open.Close();
+        Environment.CurrentDirectory = Path.GetTempPath();
+        Directory.Delete(root, true);
+    }
+
+    /// <summary>A white frame with a red ball for each (x, y, radius).</summary>
+    void Frame(string name, params int[] balls)
+    {
+        using (Bitmap bmp = new Bitmap(320, 240))
+        using (Graphics g = Graphics.FromImage(bmp))
+        {
+            g.Clear(Color.White);
+            for (int i = 0; i < balls.Length; i += 3)
+                g.FillEllipse(Brushes.Red, balls[i] - balls[i + 2], balls[i + 1] - balls[i + 2], 2 * balls[i + 2], 2 * balls[i + 2]);
+            bmp.Save(Path.Combine(frames, name), ImageFormat.Png);
+        }
+    }
+
+    Button Button(string text)
+    {
+        return form.Controls.OfType<Button>().Single(b => b.Text == text);
+    }
+
+    /// <summary>Clicks the button, closing from a timer each modal window it opens, whose text or type it keeps.</summary>
+    void Click(string text)
+    {
+        Timer timer = new Timer { Interval = 200 };
+        timer.Tick += delegate
+        {
+            foreach (Form modal in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+            {
+                // Mono's message box keeps its text in the field msgbox_text.
+                FieldInfo message = modal.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                dialogs.Add(message != null ? (string)message.GetValue(modal) : modal.GetType().Name);
+                modal.Close();
+            }
+        };
+        timer.Start();
+        Button(text).PerformClick();
+        timer.Stop();
+    }
+
+    string[] Enabled()
+    {
+        return new[] { "FOTO 1", "FOTO 2", "FOTO 3", "FOTO 4" }.Where(t => Button(t).Enabled).ToArray();
+    }
+
+    [Fact]
+    public void PhotoStepSavesTheBallsSquareCropAndEnablesTheNextStep()
+    {
+        Frame("a.png", 150, 110, 60);
+        Click("FOTO 1");
+        using (Bitmap crop = new Bitmap("img1.jpg"))
+        {
+            Assert.InRange(crop.Width, 114, 126);
+            Assert.Equal(crop.Width, crop.Height);
+        }
+        Assert.Equal(new[] { "FOTO 2" }, Enabled());
+        Assert.Contains("ImageViewer", dialogs);
+    }
+
+    [Fact]
+    public void FourStepsJoinTheCropsIntoTheTexture()
+    {
+        int[] radii = { 50, 60, 70, 55 };
+        for (int i = 0; i < 4; i++)
+            Frame("f" + i + ".png", 160, 120, radii[i]);
+        foreach (string step in new[] { "FOTO 1", "FOTO 2", "FOTO 3", "FOTO 4" })
+            Click(step);
+        using (Bitmap mosaic = new Bitmap("Mosaico.jpg"))
+        {
+            Assert.InRange(mosaic.Width, 2 * radii.Sum() - 16, 2 * radii.Sum() + 16);
+            Assert.InRange(mosaic.Height, 2 * radii.Max() - 6, 2 * radii.Max() + 6);
+        }
+        using (Bitmap texture = new Bitmap("../../textures/earth.jpg"))
+            Assert.Equal(new Size(1024, 1024), texture.Size);
+        Assert.Equal(new[] { "FOTO 1" }, Enabled());
+    }
+
+    [Fact]
+    public void FrameWithNoBallShowsTheMessage()
+    {
+        Frame("vacio.png");
+        Click("FOTO 1");
+        Assert.Contains(dialogs, d => d.Contains("NO SE HA ENCONTRADO CIRCULO ALGUNO, VUELVA A INTENTARLO!"));
+        Assert.False(File.Exists("img1.jpg"));
+    }
+
+    [Fact]
+    public void OfSeveralBallsTheOneWhoseRadiusIsNearestTheMeanIsCut()
+    {
+        Frame("tres.png", 50, 60, 25, 150, 130, 45, 255, 120, 60);
+        Click("FOTO 1");
+        using (Bitmap crop = new Bitmap("img1.jpg"))
+            Assert.InRange(crop.Width, 84, 96);
+    }
+
+    [Fact]
+    public void RepeatEnablesOnlyItsStepAndResetOnlyTheFirst()
+    {
+        for (int n = 1; n <= 4; n++)
+        {
+            Click("REPETIR " + n);
+            Assert.Equal(new[] { "FOTO " + n }, Enabled());
+        }
+        Click("RESET");
+        Assert.Equal(new[] { "FOTO 1" }, Enabled());
+    }
+
+    [Fact]
+    public void Ver3DStartsTheViewer()
+    {
+        Environment.CurrentDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../002_Reader3D/src/bin/Debug");
+        int[] before = Process.GetProcesses().Select(p => p.Id).ToArray();
+        Click("VER 3D");
+        // Under Mono the stand-in runs as mono-sgen, with tutorial.exe on its command line.
+        Process viewer = Process.GetProcesses().Single(p => !before.Contains(p.Id) && File.ReadAllText("/proc/" + p.Id + "/cmdline").Contains("tutorial.exe"));
+        viewer.Kill();
+    }
+}
