@@ -18,6 +18,7 @@ using Xunit;
 /// </summary>
 public class Reader3DTests : IDisposable
 {
+    static readonly string[] Steps = { "FOTO 1", "FOTO 2", "FOTO 3", "FOTO 4" };
     readonly string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
     readonly string frames;
     readonly List<string> dialogs = new List<string>();
@@ -79,7 +80,7 @@ public class Reader3DTests : IDisposable
 
     string[] Enabled()
     {
-        return new[] { "FOTO 1", "FOTO 2", "FOTO 3", "FOTO 4" }.Where(t => Button(t).Enabled).ToArray();
+        return Steps.Where(t => Button(t).Enabled).ToArray();
     }
 
     [Fact]
@@ -102,7 +103,7 @@ public class Reader3DTests : IDisposable
         int[] radii = { 50, 60, 70, 55 };
         for (int i = 0; i < 4; i++)
             Frame("f" + i + ".png", 160, 120, radii[i]);
-        foreach (string step in new[] { "FOTO 1", "FOTO 2", "FOTO 3", "FOTO 4" })
+        foreach (string step in Steps)
             Click(step);
         using (Bitmap mosaic = new Bitmap("Mosaico.jpg"))
         {

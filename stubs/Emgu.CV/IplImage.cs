@@ -101,7 +101,10 @@ namespace Emgu.CV
             if (src.Roi.Size != Roi.Size || src.Channels != Channels)
                 throw new ArgumentException("The images differ in size or channels.");
             for (int i = 0; i < Roi.Width * Roi.Height * Channels; i++)
-                this[i / Channels % Roi.Width, i / Channels / Roi.Width, i % Channels] = f(src[i / Channels % Roi.Width, i / Channels / Roi.Width, i % Channels]);
+            {
+                int x = i / Channels % Roi.Width, y = i / Channels / Roi.Width, c = i % Channels;
+                this[x, y, c] = f(src[x, y, c]);
+            }
         }
 
         private float[] Plane(int c)
@@ -183,17 +186,18 @@ namespace Emgu.CV
                 dy[i] = p[d + l] + 2 * p[d + x] + p[d + r] - p[u + l] - 2 * p[u + x] - p[u + r];
                 mag[i] = Math.Abs(dx[i]) + Math.Abs(dy[i]);
             }
+            double low = Math.Min(threshold1, threshold2), high = Math.Max(threshold1, threshold2);
             bool[] candidate = new bool[w * h];
             Stack<int> strong = new Stack<int>();
             for (int i = 0; i < w * h; i++)
             {
                 int x = i % w, y = i / w;
-                if (mag[i] <= Math.Min(threshold1, threshold2) || x == 0 || y == 0 || x == w - 1 || y == h - 1)
+                if (mag[i] <= low || x == 0 || y == 0 || x == w - 1 || y == h - 1)
                     continue;
                 float ax = Math.Abs(dx[i]), ay = Math.Abs(dy[i]);
                 int across = ay <= 0.4142f * ax ? 1 : ay >= 2.4142f * ax ? w : dx[i] * dy[i] > 0 ? w + 1 : w - 1;
                 candidate[i] = mag[i] > mag[i - across] && mag[i] >= mag[i + across];
-                if (candidate[i] && mag[i] > Math.Max(threshold1, threshold2))
+                if (candidate[i] && mag[i] > high)
                     strong.Push(i);
             }
             IplImage edges = new IplImage(w, h, 1);
