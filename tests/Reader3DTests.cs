@@ -151,8 +151,17 @@ public class Reader3DTests : IDisposable
         Environment.CurrentDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../002_Reader3D/src/bin/Debug");
         int[] before = Process.GetProcesses().Select(p => p.Id).ToArray();
         Click("VER 3D");
-        // Under Mono the stand-in runs as mono-sgen, with tutorial.exe on its command line.
-        Process viewer = Process.GetProcesses().Single(p => !before.Contains(p.Id) && File.ReadAllText("/proc/" + p.Id + "/cmdline").Contains("tutorial.exe"));
+        // Under Mono the stand-in runs as mono-sgen, with tutorial.exe on its command line once its exec is done.
+        Process viewer = null;
+        for (int waited = 0; viewer == null && waited < 100; waited++, System.Threading.Thread.Sleep(100))
+            viewer = Process.GetProcesses().SingleOrDefault(p => !before.Contains(p.Id) && CommandLine(p.Id).Contains("tutorial.exe"));
+        Assert.NotNull(viewer);
         viewer.Kill();
+    }
+
+    static string CommandLine(int id)
+    {
+        try { return File.ReadAllText("/proc/" + id + "/cmdline"); }
+        catch (IOException) { return ""; } // gone since it was listed
     }
 }
