@@ -7,6 +7,8 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using Emgu.CV;
+using Emgu.CV.UI;
 using Reader3D;
 using Xunit;
 
@@ -22,6 +24,7 @@ public class Reader3DTests : IDisposable
     readonly string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
     readonly string frames;
     readonly List<string> dialogs = new List<string>();
+    readonly List<Form> closed = new List<Form>();
     readonly Form1 form = new Form1();
 
     public Reader3DTests()
@@ -59,23 +62,31 @@ public class Reader3DTests : IDisposable
         return form.Controls.OfType<Button>().Single(b => b.Text == text);
     }
 
-    /// <summary>Clicks the button, closing from a timer each modal window it opens, whose text or type it keeps.</summary>
     void Click(string text)
     {
-        Timer timer = new Timer { Interval = 200 };
-        timer.Tick += delegate
+        Modal(Button(text).PerformClick);
+    }
+
+    /// <summary>
+    /// Runs act, closing each modal window it opens, which it keeps with its text or type, once the
+    /// window's loop is idle. A timer could wait for ever while idle handlers keep the loop busy.
+    /// </summary>
+    void Modal(Action act)
+    {
+        EventHandler close = delegate
         {
             foreach (Form modal in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
             {
                 // Mono's message box keeps its text in the field msgbox_text.
                 FieldInfo message = modal.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                 dialogs.Add(message != null ? (string)message.GetValue(modal) : modal.GetType().Name);
+                closed.Add(modal);
                 modal.Close();
             }
         };
-        timer.Start();
-        Button(text).PerformClick();
-        timer.Stop();
+        Application.Idle += close;
+        act();
+        Application.Idle -= close;
     }
 
     string[] Enabled()
@@ -131,6 +142,17 @@ public class Reader3DTests : IDisposable
         Click("FOTO 1");
         using (Bitmap crop = new Bitmap("img1.jpg"))
             Assert.InRange(crop.Width, 84, 96);
+    }
+
+    [Fact]
+    public void ClosedPreviewReadsTheCameraNoMore()
+    {
+        Frame("a.png", 150, 110, 60);
+        Modal(() => typeof(Form1).Assembly.GetType("Reader3D.MetodosCaptura").GetMethod("CapturaCamara").Invoke(null, null));
+        ImageViewer preview = (ImageViewer)closed.Single();
+        IImage shown = preview.Image;
+        Click("FOTO 1");
+        Assert.Same(shown, preview.Image);
     }
 
     [Fact]

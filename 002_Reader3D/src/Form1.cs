@@ -394,6 +394,18 @@ namespace Reader3D
             //Guardamos la imagen final y la redimensionamos como textura
             imgCombinada.Save("./Mosaico.jpg");
 
+            // Releases the crops, so the next round can write them again, and the mosaic.
+            fuente1.Dispose();
+            fuente2.Dispose();
+            fuente3.Dispose();
+            fuente4.Dispose();
+            img1.Dispose();
+            img2.Dispose();
+            img3.Dispose();
+            img4.Dispose();
+            g.Dispose();
+            imgCombinada.Dispose();
+
             //size:
             Size newsize = new Size(1024, 1024); // tamaño correcto
 
@@ -405,6 +417,8 @@ namespace Reader3D
             CvInvoke.cvResize(imgfinal_original, imgfinal, Emgu.CV.CvEnum.INTER.CV_INTER_LINEAR);
             // This path is relative to the working directory, like the other file paths here.
             CvInvoke.cvSaveImage("../../textures/earth.jpg", imgfinal);
+            CvInvoke.cvReleaseImage(ref imgfinal_original);
+            CvInvoke.cvReleaseImage(ref imgfinal);
 
             CvInvoke.cvResetImageROI(captura);
             CvInvoke.cvResetImageROI(dato);

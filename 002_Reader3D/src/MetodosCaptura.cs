@@ -11,14 +11,15 @@ namespace Reader3D
     {
         /// <summary>
         /// Live preview. While the modal viewer is open, each Idle event pulls a new frame into it.
-        /// A frame that fails shows a message box.
+        /// A frame that fails shows a message box. Closing the viewer stops the reads and releases
+        /// the camera.
         /// </summary>
         public static void CapturaCamara()
         {
             Capture captura = new Emgu.CV.Capture();
 
             ImageViewer visor = new ImageViewer();
-            Application.Idle +=
+            EventHandler leerFrame =
             delegate(object sender, EventArgs e)
             {
                 try
@@ -31,8 +32,11 @@ namespace Reader3D
                 }
 
             };
+            Application.Idle += leerFrame;
 
             visor.ShowDialog();
+            Application.Idle -= leerFrame;
+            captura.Dispose();
 
         }
 
@@ -40,8 +44,11 @@ namespace Reader3D
         public static Image<Bgr, byte> CapturaImagen()
         {
 
-            // Opens a new capture on every call and takes a single frame from it.
-            Image<Bgr, byte> captura = new Emgu.CV.Capture().QueryFrame();
+            // Opens a new capture on every call and takes a single frame from it. The frame is
+            // copied, as it may point into the capture's buffer, before the capture is released.
+            Image<Bgr, byte> captura;
+            using (Capture camara = new Emgu.CV.Capture())
+                captura = camara.QueryFrame().Clone();
 
             return captura;
 

@@ -70,6 +70,11 @@ namespace Emgu.CV
             return new Image<TOtherColor, TOtherDepth>(ipl.Convert(Channels<TOtherColor>()));
         }
 
+        public Image<TColor, TDepth> Clone()
+        {
+            return Convert<TColor, TDepth>();
+        }
+
         public Image<TColor, TDepth> PyrDown()
         {
             return new Image<TColor, TDepth>(ipl.PyrDown());
