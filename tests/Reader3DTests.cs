@@ -23,7 +23,6 @@ public class Reader3DTests : IDisposable
     static readonly string[] Steps = { "FOTO 1", "FOTO 2", "FOTO 3", "FOTO 4" };
     readonly string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
     readonly string frames;
-    readonly List<string> dialogs = new List<string>();
     readonly List<Form> closed = new List<Form>();
     readonly Form1 form = new Form1();
 
@@ -68,8 +67,8 @@ public class Reader3DTests : IDisposable
     }
 
     /// <summary>
-    /// Runs act, closing each modal window it opens, which it keeps with its text or type, once the
-    /// window's loop is idle. A timer could wait for ever while idle handlers keep the loop busy.
+    /// Runs act, closing each modal window it opens, which it keeps, once the window's loop is idle.
+    /// A timer could wait for ever while idle handlers keep the loop busy.
     /// </summary>
     void Modal(Action act)
     {
@@ -77,9 +76,6 @@ public class Reader3DTests : IDisposable
         {
             foreach (Form modal in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
             {
-                // Mono's message box keeps its text in the field msgbox_text.
-                FieldInfo message = modal.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-                dialogs.Add(message != null ? (string)message.GetValue(modal) : modal.GetType().Name);
                 closed.Add(modal);
                 modal.Close();
             }
@@ -87,6 +83,14 @@ public class Reader3DTests : IDisposable
         Application.Idle += close;
         act();
         Application.Idle -= close;
+    }
+
+    /// <summary>The text of each closed message box, and the type of each other closed window.</summary>
+    IEnumerable<string> Dialogs()
+    {
+        // Mono's message box keeps its text in the field msgbox_text.
+        return closed.Select(modal => (string)modal.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(modal)
+            ?? modal.GetType().Name);
     }
 
     string[] Enabled()
@@ -105,7 +109,7 @@ public class Reader3DTests : IDisposable
             Assert.Equal(crop.Width, crop.Height);
         }
         Assert.Equal(new[] { "FOTO 2" }, Enabled());
-        Assert.Contains("ImageViewer", dialogs);
+        Assert.Contains("ImageViewer", Dialogs());
     }
 
     [Fact]
@@ -131,7 +135,7 @@ public class Reader3DTests : IDisposable
     {
         Frame("vacio.png");
         Click("FOTO 1");
-        Assert.Contains(dialogs, d => d.Contains("NO SE HA ENCONTRADO CIRCULO ALGUNO, VUELVA A INTENTARLO!"));
+        Assert.Contains(Dialogs(), d => d.Contains("NO SE HA ENCONTRADO CIRCULO ALGUNO, VUELVA A INTENTARLO!"));
         Assert.False(File.Exists("img1.jpg"));
     }
 

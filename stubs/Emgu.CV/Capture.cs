@@ -1,8 +1,8 @@
 // Part of the stand-in for Emgu CV (see README.md): a plain stand-in for the camera. The environment
 // variable CAPTURE_FRAMES names a folder of image files; each QueryFrame returns the next one in name
 // order, looping, and the place is kept from one Capture to the next. With no such folder or no file
-// in it, the camera can't be opened and the constructor throws. It holds no device, so Dispose has nothing
-// to release.
+// in it, the camera can't be opened and the constructor throws. It holds no device, so Dispose has
+// nothing to release.
 using System;
 using System.Drawing;
 using System.IO;
