@@ -174,7 +174,7 @@ public class Reader3DTests : IDisposable
     [Fact]
     public void Ver3DStartsTheViewer()
     {
-        Environment.CurrentDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../002_Reader3D/src/bin/Debug");
+        Environment.CurrentDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../Reader3D/src/bin/Debug");
         int[] before = Process.GetProcesses().Select(p => p.Id).ToArray();
         Click("VER 3D");
         // Under Mono the stand-in runs as mono-sgen, with tutorial.exe on its command line once its exec is done.
