@@ -194,7 +194,7 @@ namespace Reader3D
             {
                 // The frame already carries the red outline drawn by regionesCirculares, so the
                 // outline goes into the saved crop and later into the texture.
-                CvInvoke.cvCopy(captura, img_izq, new IntPtr(0));
+                CvInvoke.cvCopy(captura, img_izq, IntPtr.Zero);
                 CvInvoke.cvSaveImage("./img1.jpg", img_izq);
 
             }
@@ -243,7 +243,7 @@ namespace Reader3D
             //Conversion de la imagen y salvamento de la misma
             try
             {
-                CvInvoke.cvCopy(captura, img_izq, new IntPtr(0));
+                CvInvoke.cvCopy(captura, img_izq, IntPtr.Zero);
                 CvInvoke.cvSaveImage("./img2.jpg", img_izq);
 
             }
@@ -287,7 +287,7 @@ namespace Reader3D
             //Conversion de la imagen y salvamento de la misma
             try
             {
-                CvInvoke.cvCopy(captura, img_izq, new IntPtr(0));
+                CvInvoke.cvCopy(captura, img_izq, IntPtr.Zero);
                 CvInvoke.cvSaveImage("./img3.jpg", img_izq);
 
             }
@@ -332,7 +332,7 @@ namespace Reader3D
             //Conversion de la imagen y salvamento de la misma
             try
             {
-                CvInvoke.cvCopy(captura, img_izq, new IntPtr(0));
+                CvInvoke.cvCopy(captura, img_izq, IntPtr.Zero);
                 CvInvoke.cvSaveImage("./img4.jpg", img_izq);
 
             }
