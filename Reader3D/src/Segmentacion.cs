@@ -43,12 +43,11 @@ namespace Reader3D
         {
             Gray param1 = new Gray(180);
             Gray param2 = new Gray(120);
-            Gray maxRadius = new Gray(120);
 
-            // In this overload the second value is the accumulator threshold, so maxRadius acts as
-            // a vote count here. The remaining values are dp 5, a minimum centre distance of 10,
-            // and a radius range from 1 to 0, where 0 means no upper bound.
-            CircleF[][] circles = img.HoughCircles(param1, maxRadius, 5, 10.0, 1, 0);
+            // param1 is the Canny threshold and param2 the accumulator threshold. The remaining
+            // values are dp 5, a minimum centre distance of 10, and a radius range from 1 to 0,
+            // where 0 means no upper bound.
+            CircleF[][] circles = img.HoughCircles(param1, param2, 5, 10.0, 1, 0);
             ImageViewer imgCir1 = new ImageViewer();
 
             double media_radio = 0;
