@@ -174,13 +174,13 @@ namespace Reader3D
             Image<Bgr, byte> captura = MetodosCaptura.CapturaImagen();
             Image<Gray, Byte> dato = Preprocesamiento.quita_ruido(captura);
             dato = Segmentacion.bordesCanny(dato);
-            CircleF circulo_may = Segmentacion.regionesCirculares(dato, captura);
+            CircleF circulo_medio = Segmentacion.regionesCirculares(dato, captura);
 
             // The cast binds before the multiply, so the radius is truncated first. A radius of
             // 40.7 at centre (100.9, 60.2) gives side 80 and corner (60, 20).
-            int parejo = (int)circulo_may.Radius * 2;
-            int x_diametro = (int)circulo_may.Center.X - (int)circulo_may.Radius;
-            int y_diametro = (int)circulo_may.Center.Y - (int)circulo_may.Radius;
+            int parejo = (int)circulo_medio.Radius * 2;
+            int x_diametro = (int)circulo_medio.Center.X - (int)circulo_medio.Radius;
+            int y_diametro = (int)circulo_medio.Center.Y - (int)circulo_medio.Radius;
 
             Rectangle ROIesfera = new Rectangle(x_diametro, y_diametro, parejo, parejo);
             CvInvoke.cvSetImageROI(captura, ROIesfera);
@@ -230,11 +230,11 @@ namespace Reader3D
             Image<Bgr, byte> captura = MetodosCaptura.CapturaImagen();
             Image<Gray, Byte> dato = Preprocesamiento.quita_ruido(captura);
             dato = Segmentacion.bordesCanny(dato);
-            CircleF circulo_may = Segmentacion.regionesCirculares(dato, captura);
+            CircleF circulo_medio = Segmentacion.regionesCirculares(dato, captura);
 
-            int parejo = (int)circulo_may.Radius * 2;
-            int x_diametro = (int)circulo_may.Center.X - (int)circulo_may.Radius;
-            int y_diametro = (int)circulo_may.Center.Y - (int)circulo_may.Radius;
+            int parejo = (int)circulo_medio.Radius * 2;
+            int x_diametro = (int)circulo_medio.Center.X - (int)circulo_medio.Radius;
+            int y_diametro = (int)circulo_medio.Center.Y - (int)circulo_medio.Radius;
 
             Rectangle ROIesfera = new Rectangle(x_diametro, y_diametro, parejo, parejo);
             CvInvoke.cvSetImageROI(captura, ROIesfera);
@@ -274,11 +274,11 @@ namespace Reader3D
             Image<Bgr, byte> captura = MetodosCaptura.CapturaImagen();
             Image<Gray, Byte> dato = Preprocesamiento.quita_ruido(captura);
             dato = Segmentacion.bordesCanny(dato);
-            CircleF circulo_may = Segmentacion.regionesCirculares(dato, captura);
+            CircleF circulo_medio = Segmentacion.regionesCirculares(dato, captura);
 
-            int parejo = (int)circulo_may.Radius * 2;
-            int x_diametro = (int)circulo_may.Center.X - (int)circulo_may.Radius;
-            int y_diametro = (int)circulo_may.Center.Y - (int)circulo_may.Radius;
+            int parejo = (int)circulo_medio.Radius * 2;
+            int x_diametro = (int)circulo_medio.Center.X - (int)circulo_medio.Radius;
+            int y_diametro = (int)circulo_medio.Center.Y - (int)circulo_medio.Radius;
 
             Rectangle ROIesfera = new Rectangle(x_diametro, y_diametro, parejo, parejo);
             CvInvoke.cvSetImageROI(captura, ROIesfera);
@@ -319,11 +319,11 @@ namespace Reader3D
             Image<Bgr, byte> captura = MetodosCaptura.CapturaImagen();
             Image<Gray, Byte> dato = Preprocesamiento.quita_ruido(captura);
             dato = Segmentacion.bordesCanny(dato);
-            CircleF circulo_may = Segmentacion.regionesCirculares(dato, captura);
+            CircleF circulo_medio = Segmentacion.regionesCirculares(dato, captura);
 
-            int parejo = (int)circulo_may.Radius * 2;
-            int x_diametro = (int)circulo_may.Center.X - (int)circulo_may.Radius;
-            int y_diametro = (int)circulo_may.Center.Y - (int)circulo_may.Radius;
+            int parejo = (int)circulo_medio.Radius * 2;
+            int x_diametro = (int)circulo_medio.Center.X - (int)circulo_medio.Radius;
+            int y_diametro = (int)circulo_medio.Center.Y - (int)circulo_medio.Radius;
 
             Rectangle ROIesfera = new Rectangle(x_diametro, y_diametro, parejo, parejo);
             CvInvoke.cvSetImageROI(captura, ROIesfera);

@@ -52,7 +52,7 @@ namespace Reader3D
 
             double media_radio = 0;
             int suma_total = 0;
-            CircleF circulo_mayor = new CircleF();
+            CircleF circulo_medio = new CircleF();
 
             foreach (CircleF circle in circles[0])
             {
@@ -72,21 +72,21 @@ namespace Reader3D
                     // Keeps the circle whose radius is nearest the mean radius. On ties the strict
                     // comparison keeps the earlier circle. Radii 10, 20 and 60 give a mean of 30
                     // and select 20.
-                    circulo_mayor = circles[0][0];
+                    circulo_medio = circles[0][0];
                     foreach (CircleF circle in circles[0])
                     {
-                        double diferencia_may = circulo_mayor.Radius - media_radio;
-                        double valorabs_may = Math.Abs(diferencia_may);
+                        double diferencia_med = circulo_medio.Radius - media_radio;
+                        double valorabs_med = Math.Abs(diferencia_med);
 
                         double diferencia_act = circle.Radius - media_radio;
                         double valorabs_act = Math.Abs(diferencia_act);
 
-                        if (valorabs_act < valorabs_may)
-                            circulo_mayor = circle;
+                        if (valorabs_act < valorabs_med)
+                            circulo_medio = circle;
 
                     }
 
-                    imgFondo.Draw(circulo_mayor, new Bgr(Color.Red), 1);
+                    imgFondo.Draw(circulo_medio, new Bgr(Color.Red), 1);
 
                 }
             }
@@ -99,7 +99,7 @@ namespace Reader3D
 
             imgCir1.Image = imgFondo;
             CvInvoke.cvResetImageROI(imgFondo);
-            return circulo_mayor;
+            return circulo_medio;
         }
     }
 }
